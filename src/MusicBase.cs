@@ -1,0 +1,195 @@
+using System;
+using UnityEngine;
+using UnityEngine.Audio;
+
+/// <summary>
+/// Looping music on two AudioSources, with a volume saved in PlayerPrefs. Later duplicates destroy
+/// themselves in Awake.
+/// </summary>
+public class MusicBase : MonoBehaviour
+{
+    public static MusicBase Instance;
+
+    public AudioClip[] MusicMap;
+    public AudioClip[] MusicMatch3;
+
+    private int _musicMapNumber;
+
+    private int MusicMapNumber
+    {
+        get { return _musicMapNumber; }
+        // Out-of-range values wrap to 0, so incrementing cycles the clips, e.g. with 3 clips index
+        // 2 plus one becomes 0.
+        set { _musicMapNumber = ((MusicMap.Length > value) ? value : 0); }
+    }
+
+    private int _musicMatch3Number;
+
+    private int MusicMatch3Number
+    {
+        get { return _musicMatch3Number; }
+        set { _musicMatch3Number = ((MusicMatch3.Length > value) ? value : 0); }
+    }
+
+    private float _musicVolume;
+
+    public float MusicVolume
+    {
+        get { return _musicVolume; }
+        private set
+        {
+            // PlayerPrefs is written only when the value changes.
+            if (_musicVolume != value)
+            {
+                _musicVolume = value;
+                PlayerPrefs.SetFloat(_keyMusicVolume, value);
+                PlayerPrefs.Save();
+            }
+        }
+    }
+
+    private AudioSource _musicAudioSourceMain;
+    private AudioSource _musicAudioSourceBackGround;
+
+    private readonly string _keyMusicVolume = "MusicVolume";
+
+    void Awake()
+    {
+        if (Instance == null)
+        {
+            Instance = this;
+        }
+        else if (Instance != this)
+        {
+            Destroy(gameObject);
+        }
+    }
+
+    // Use this for initialization
+    void Start()
+    {
+        // The int Range excludes its upper bound, so the start index is always a valid clip for a
+        // non-empty array.
+        MusicMapNumber = UnityEngine.Random.Range(0, MusicMap.Length);
+        MusicMatch3Number = UnityEngine.Random.Range(0, MusicMatch3.Length);
+
+        _musicAudioSourceMain = GetComponent<AudioSource>();
+        if (_musicAudioSourceMain == null)
+        {
+            _musicAudioSourceMain = gameObject.AddComponent<AudioSource>();
+        }
+
+        if (_musicAudioSourceBackGround == null)
+        {
+            _musicAudioSourceBackGround = gameObject.AddComponent<AudioSource>();
+        }
+
+        _musicAudioSourceBackGround.playOnAwake = false;
+
+        // Both sources are created before this line, so SetVolume reaches both of them.
+        MusicVolume = PlayerPrefs.GetFloat(_keyMusicVolume, 1);
+        SetVolume(MusicVolume);
+    }
+
+    #region Methods - Music - Setup
+
+    public void PlayMusic(MusicType newType, int chanel = 1)
+    {
+        AudioClip _newClip;
+
+        switch (newType)
+        {
+            case MusicType.Map:
+                // Every call moves to the next track. When it resolves to the clip already
+                // playing, that clip carries on without restarting.
+                MusicMapNumber++;
+                _newClip = MusicMap[MusicMapNumber];
+                break;
+            case MusicType.Match3:
+                MusicMatch3Number++;
+                _newClip = MusicMatch3[MusicMatch3Number];
+                break;
+            default:
+                throw new ArgumentOutOfRangeException("newType", newType, null);
+        }
+
+        AudioSource _selectedAudioSorce;
+        switch (chanel)
+        {
+            case 1:
+                _selectedAudioSorce = _musicAudioSourceMain;
+                break;
+            case 2:
+                _selectedAudioSorce = _musicAudioSourceBackGround;
+                break;
+            // Any channel other than 1 uses the background source.
+            default:
+                _selectedAudioSorce = _musicAudioSourceBackGround;
+                break;
+        }
+
+        if (_selectedAudioSorce.clip != _newClip)
+        {
+            _selectedAudioSorce.Stop();
+            _selectedAudioSorce.clip = _newClip;
+            _selectedAudioSorce.loop = true;
+        }
+
+        if (_selectedAudioSorce.isPlaying == false)
+        {
+            _selectedAudioSorce.Play();
+        }
+    }
+
+    public void StopMusic(int chanel = -1)
+    {
+        AudioSource _audioSource;
+        switch (chanel)
+        {
+            case 1:
+                _audioSource = _musicAudioSourceMain;
+                break;
+            case 2:
+                _audioSource = _musicAudioSourceBackGround;
+                break;
+            // The default of -1 stops both sources.
+            default:
+                _audioSource = null;
+                break;
+        }
+
+        if (_audioSource != null)
+        {
+            _audioSource.Stop();
+        }
+        else
+        {
+            if (_musicAudioSourceMain != null)
+            {
+                _musicAudioSourceMain.Stop();
+            }
+
+            if (_musicAudioSourceBackGround != null)
+            {
+                _musicAudioSourceBackGround.Stop();
+            }
+        }
+    }
+
+    #endregion
+
+    public void SetVolume(float newVolume)
+    {
+        if (_musicAudioSourceMain != null)
+        {
+            _musicAudioSourceMain.volume = newVolume;
+        }
+
+        if (_musicAudioSourceBackGround != null)
+        {
+            _musicAudioSourceBackGround.volume = newVolume;
+        }
+
+        MusicVolume = newVolume;
+    }
+}
