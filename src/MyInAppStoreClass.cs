@@ -61,16 +61,6 @@ public class MyInAppStoreClass : MonoBehaviour, IStoreListener
     public void OnInitialized(IStoreController controller, IExtensionProvider extensions)
     {
         _storeController = controller;
-
-        // The buttons show the store's localized price; a product the store lacks keeps "--".
-        foreach (InAppProduct product in MyInAppProducts.Values)
-        {
-            Product storeProduct = controller.products.WithID(product.GoogleInAppId);
-            if (storeProduct != null)
-            {
-                product.PriceString = storeProduct.metadata.localizedPriceString;
-            }
-        }
     }
 
     public void OnInitializeFailed(InitializationFailureReason error)

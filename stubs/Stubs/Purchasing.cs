@@ -1,40 +1,28 @@
-// Stand-in for Unity IAP billing (UnityEngine.Purchasing): it always answers unpaid. The store
-// starts with the products it is configured with; every purchase fails, and the screen reports why.
-// Only test code, by calling IStoreListener.ProcessPurchase itself, can simulate a paid answer.
+// Stand-in for Unity IAP billing (UnityEngine.Purchasing): the store starts with the products it is
+// configured with and answers every purchase unpaid; the screen reports why the purchase failed.
 using System.Collections.Generic;
 
 namespace UnityEngine.Purchasing
 {
     public enum ProductType
     {
-        Consumable,
-        NonConsumable,
-        Subscription
+        NonConsumable
     }
 
     public enum PurchaseProcessingResult
     {
-        Complete,
-        Pending
+        Complete
     }
 
     public enum PurchaseFailureReason
     {
-        PurchasingUnavailable,
-        ExistingPurchasePending,
         ProductUnavailable,
-        SignatureInvalid,
-        UserCancelled,
-        PaymentDeclined,
-        DuplicateTransaction,
-        Unknown
+        PaymentDeclined
     }
 
     public enum InitializationFailureReason
     {
-        PurchasingUnavailable,
-        NoProductsAvailable,
-        AppNotKnown
+        PurchasingUnavailable
     }
 
     public interface IPurchasingModule
@@ -63,59 +51,27 @@ namespace UnityEngine.Purchasing
         void OnPurchaseFailed(Product product, PurchaseFailureReason reason);
     }
 
-    public class ProductDefinition
+    public sealed class ProductDefinition
     {
-        public string id { get; }
-
-        public ProductType type { get; }
-
-        internal ProductDefinition(string id, ProductType type)
-        {
-            this.id = id;
-            this.type = type;
-        }
+        public string id;
     }
 
-    public class ProductMetadata
+    public sealed class Product
     {
-        public string localizedPriceString { get; }
-
-        internal ProductMetadata(string localizedPriceString)
-        {
-            this.localizedPriceString = localizedPriceString;
-        }
+        public ProductDefinition definition;
     }
 
-    public class Product
+    public sealed class ProductCollection
     {
-        public ProductDefinition definition { get; }
+        internal readonly List<Product> all = new List<Product>();
 
-        public ProductMetadata metadata { get; }
-
-        internal Product(ProductDefinition definition, ProductMetadata metadata)
-        {
-            this.definition = definition;
-            this.metadata = metadata;
-        }
-    }
-
-    public class ProductCollection
-    {
-        readonly List<Product> _products = new List<Product>();
-
-        internal ProductCollection(IEnumerable<Product> products)
-        {
-            _products.AddRange(products);
-        }
-
-        /// <summary>The product with this id, or null.</summary>
         public Product WithID(string id)
         {
-            return _products.Find(p => p.definition.id == id);
+            return all.Find(p => p.definition.id == id);
         }
     }
 
-    public class PurchaseEventArgs
+    public sealed class PurchaseEventArgs
     {
         public Product purchasedProduct { get; }
 
@@ -125,27 +81,17 @@ namespace UnityEngine.Purchasing
         }
     }
 
-    public class StandardPurchasingModule : IPurchasingModule
+    public sealed class StandardPurchasingModule : IPurchasingModule
     {
-        static readonly StandardPurchasingModule _instance = new StandardPurchasingModule();
-
-        StandardPurchasingModule()
-        {
-        }
-
         public static StandardPurchasingModule Instance()
         {
-            return _instance;
+            return new StandardPurchasingModule();
         }
     }
 
-    public class ConfigurationBuilder
+    public sealed class ConfigurationBuilder
     {
-        internal readonly List<ProductDefinition> products = new List<ProductDefinition>();
-
-        ConfigurationBuilder()
-        {
-        }
+        internal readonly ProductCollection products = new ProductCollection();
 
         public static ConfigurationBuilder Instance(IPurchasingModule module)
         {
@@ -154,48 +100,31 @@ namespace UnityEngine.Purchasing
 
         public ConfigurationBuilder AddProduct(string id, ProductType type)
         {
-            products.Add(new ProductDefinition(id, type));
+            products.all.Add(new Product { definition = new ProductDefinition { id = id } });
             return this;
         }
     }
 
     public static class UnityPurchasing
     {
-        /// <summary>
-        /// Starts the store with the builder's products (each priced "$0.99") and hands the
-        /// listener its controller at once.
-        /// </summary>
+        /// <summary>Starts the store with the builder's products and hands the listener its controller.</summary>
         public static void Initialize(IStoreListener listener, ConfigurationBuilder builder)
         {
-            List<Product> products = builder.products.ConvertAll(d => new Product(d, new ProductMetadata("$0.99")));
-            listener.OnInitialized(new StoreController(listener, new ProductCollection(products)), new ExtensionProvider());
-        }
-
-        sealed class ExtensionProvider : IExtensionProvider
-        {
+            listener.OnInitialized(new StoreController { listener = listener, products = builder.products }, null);
         }
 
         sealed class StoreController : IStoreController
         {
-            readonly IStoreListener _listener;
+            internal IStoreListener listener;
 
-            public StoreController(IStoreListener listener, ProductCollection products)
-            {
-                _listener = listener;
-                this.products = products;
-            }
+            public ProductCollection products { get; internal set; }
 
-            public ProductCollection products { get; }
-
-            /// <summary>Always answers unpaid: the purchase fails, and the screen reports why.</summary>
             public void InitiatePurchase(string productId)
             {
                 Product product = products.WithID(productId);
-                PurchaseFailureReason reason = product == null
-                    ? PurchaseFailureReason.ProductUnavailable
-                    : PurchaseFailureReason.PaymentDeclined;
+                PurchaseFailureReason reason = product == null ? PurchaseFailureReason.ProductUnavailable : PurchaseFailureReason.PaymentDeclined;
                 Host.Report("store: purchase of " + productId + " failed: " + reason);
-                _listener.OnPurchaseFailed(product, reason);
+                listener.OnPurchaseFailed(product, reason);
             }
         }
     }
