@@ -443,9 +443,11 @@ namespace FruitLink.Start
             return Math.Abs(scale - 1) < 0.001f ? "" : " screens scaled x" + scale.ToString("0.00");
         }
 
-        static string Shown(GameObject window)
+        /// <summary>The buttons on the window that are shown.</summary>
+        string Shown(GameObject window)
         {
-            return string.Join(" ", window.transform.Cast<Transform>().Where(t => t.gameObject.activeSelf).Select(t => "[" + t.name + "]"));
+            return string.Join(" ", Buttons.Where(b => b.Value.Key != null && b.Value.Key.transform.parent == window.transform && b.Value.Key.activeSelf)
+                .Select(b => "[" + b.Key + "]").Distinct());
         }
 
         static string Stars(params GameObject[] stars)

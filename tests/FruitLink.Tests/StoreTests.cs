@@ -37,11 +37,11 @@ namespace FruitLink.Tests
         {
             using (Launch launch = new Launch(Launch.NewData()))
             {
-                Assert.DoesNotContain("ButtonNoAds", StartLevels(launch, 2));
-                Assert.Contains("[ButtonNoAds]", StartLevels(launch, 1));
+                Assert.DoesNotContain("[no-ads]", StartLevels(launch, 2));
+                Assert.Contains("[no-ads]", StartLevels(launch, 1));
                 string screen = launch.Run("click no-ads");
                 Assert.Contains("> store: purchase of noads failed: PaymentDeclined", screen);
-                Assert.Contains("[ButtonNoAds]", screen);
+                Assert.Contains("[no-ads]", screen);
                 Assert.Contains("> ads: banner shown", launch.Run("click play", "click level 1"));
             }
         }
@@ -83,14 +83,14 @@ namespace FruitLink.Tests
                 Assert.Contains("> ads: banner shown", launch.Run("click level 1"));
                 StoreAnswersPaid(launch);
                 Assert.Contains("> ads: banner hidden", launch.Run("show"));
-                Assert.DoesNotContain("ButtonNoAds", launch.Run("wait 1", "tap 540 960", "click pause", "click exit", "click main menu"));
+                Assert.DoesNotContain("[no-ads]", launch.Run("wait 1", "tap 540 960", "click pause", "click exit", "click main menu"));
             }
             using (Launch launch = new Launch(data))
             {
                 string screen = StartLevels(launch, 3);
                 Assert.DoesNotContain("ads: banner shown", screen);
                 Assert.DoesNotContain("ads: interstitial", screen);
-                Assert.DoesNotContain("ButtonNoAds", screen);
+                Assert.DoesNotContain("[no-ads]", screen);
             }
         }
     }
