@@ -15,6 +15,7 @@ namespace UnityEngine
         public const float FrameTime = 1f / 60f;
 
         static readonly List<GameObject> objects = new List<GameObject>();
+        static readonly List<MonoBehaviour> behaviours = new List<MonoBehaviour>();
         static readonly List<Coroutine> coroutines = new List<Coroutine>();
         static readonly List<KeyValuePair<Object, float>> destroys = new List<KeyValuePair<Object, float>>();
         static readonly List<Action> nextFrame = new List<Action>();
@@ -208,7 +209,7 @@ namespace UnityEngine
 
         static IEnumerable<MonoBehaviour> LiveBehaviours()
         {
-            return loaded ? SceneComponents<MonoBehaviour>().Where(mb => mb.awoken) : Enumerable.Empty<MonoBehaviour>();
+            return behaviours.Where(mb => mb.awoken && !mb.destroyed && IsInScene(mb.gameObject) && mb.gameObject.activeInHierarchy);
         }
 
         static bool IsRunning(MonoBehaviour mb)
@@ -238,6 +239,10 @@ namespace UnityEngine
 
         internal static void Added(Component c)
         {
+            if (c is MonoBehaviour added)
+            {
+                behaviours.Add(added);
+            }
             if (!IsLive(c.gameObject))
             {
                 return;
@@ -381,6 +386,7 @@ namespace UnityEngine
                 }
                 c.destroyed = true;
                 c.gameObject.components.Remove(c);
+                behaviours.Remove(c as MonoBehaviour);
             }
         }
 
@@ -393,6 +399,7 @@ namespace UnityEngine
                     Send(mb, "OnDestroy");
                 }
                 c.destroyed = true;
+                behaviours.Remove(c as MonoBehaviour);
             }
             go.destroyed = true;
             objects.Remove(go);
@@ -555,6 +562,10 @@ namespace UnityEngine
                     Component cc = (Component)Activator.CreateInstance(c.GetType(), true);
                     cc.gameObject = copy;
                     copy.components.Add(cc);
+                    if (cc is MonoBehaviour mb)
+                    {
+                        behaviours.Add(mb);
+                    }
                     map[c] = cc;
                 }
             }
