@@ -29,6 +29,7 @@ namespace FruitLink.Start
         readonly TextMeshProUGUI _privacyStatus;
         readonly Button _privacyButton;
         readonly GameObject _crossPromoButton;
+        string _languageName;
 
         public GameScene()
         {
@@ -113,6 +114,7 @@ namespace FruitLink.Start
             _language.Ru = new Sprite("flag Russian");
             _language.Fr = new Sprite("flag French");
             _language.Sp = new Sprite("flag Spanish");
+            Button("language NAME", languageButton, () => _language.my_set_language(_languageName));
             Button("policy", Node("ButtonPolicy", settings), app.ShowPolicy);
             Button("close", null, CloseOver);
             settings.gameObject.AddComponent<UpdatePrivacyUI>();
@@ -355,6 +357,11 @@ namespace FruitLink.Start
             {
                 why = "nothing is open to close";
                 return null;
+            }
+            if (name.StartsWith("language "))
+            {
+                _languageName = char.ToUpperInvariant(name[9]) + name.Substring(10);
+                name = "language NAME";
             }
             return base.Find(name, out why);
         }
