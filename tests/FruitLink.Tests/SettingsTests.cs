@@ -79,16 +79,16 @@ namespace FruitLink.Tests
             string data = Launch.NewData();
             using (Launch launch = new Launch(data))
             {
-                Assert.DoesNotContain("[CrossPromoButton]", launch.Run("wait 0.9"));
-                Assert.Contains("[CrossPromoButton]", launch.Run("wait 0.2"));
+                Assert.DoesNotContain("[cross promo]", launch.Run("wait 0.9"));
+                Assert.Contains("[cross promo]", launch.Run("wait 0.2"));
                 string pressed = launch.Run("click cross promo");
                 Assert.Contains("> analytics: CrossPromo {app=aztec}", pressed);
                 Assert.Contains("> opened https://play.google.com/store/apps/details?id=com.example.crosspromo.game", pressed);
-                Assert.DoesNotContain("[CrossPromoButton]", launch.Run("click cross promo window", "click back", "wait 2"));
+                Assert.DoesNotContain("[cross promo]", launch.Run("click cross promo window", "click back", "wait 2"));
             }
             using (Launch launch = new Launch(data))
             {
-                Assert.DoesNotContain("[CrossPromoButton]", launch.Run("wait 2"));
+                Assert.DoesNotContain("[cross promo]", launch.Run("wait 2"));
             }
         }
 
