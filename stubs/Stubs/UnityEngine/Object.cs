@@ -67,6 +67,11 @@ namespace UnityEngine
             return Host.SceneComponents<Component>().OfType<T>().FirstOrDefault();
         }
 
+        public static T[] FindObjectsOfType<T>() where T : Object
+        {
+            return Host.SceneComponents<Component>().OfType<T>().ToArray();
+        }
+
         public static T Instantiate<T>(T original) where T : Object
         {
             return (T)Host.Instantiate(original, null, false);
