@@ -89,7 +89,7 @@ namespace Selmezo.App
                         "DE", // "Germany"
                         "EE", // "Estonia"
                         "IE", // "Ireland"
-                        "EL", // "Greece"
+                        "GR", // "Greece"
                         "ES", // "Spain"
                         "FR", // "France"
                         "HR", // "Croatia"

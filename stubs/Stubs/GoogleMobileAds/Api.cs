@@ -1,9 +1,7 @@
-// Stand-in for the Google Mobile Ads SDK (GoogleMobileAds.Api): no ad network is reached; each
-// call reports on screen what it was asked (requests with their extras, banner shown / hidden,
-// interstitial shown and closed). Every request loads at once and never fails.
+// Stand-in for the Google Mobile Ads SDK (GoogleMobileAds.Api): no ad network is reached; it reports
+// each ad request with its extras, the banner shown and hidden, the interstitial shown and closed.
+// Every request loads at once and never fails.
 using System;
-using System.Collections.Generic;
-using System.Linq;
 using UnityEngine;
 
 namespace GoogleMobileAds.Api
@@ -12,25 +10,12 @@ namespace GoogleMobileAds.Api
     {
         public static void Initialize(string appId)
         {
-            Host.Report("ads: initialized " + appId);
         }
     }
 
     public class AdSize
     {
-        public static readonly AdSize SmartBanner = new AdSize("SmartBanner");
-
-        private readonly string _name;
-
-        private AdSize(string name)
-        {
-            _name = name;
-        }
-
-        public override string ToString()
-        {
-            return _name;
-        }
+        public static readonly AdSize SmartBanner = new AdSize();
     }
 
     public enum AdPosition
@@ -40,40 +25,19 @@ namespace GoogleMobileAds.Api
 
     public class AdRequest
     {
-        // Key / value pairs sent with the request, in the order they were added ("npa" = "1" asks
-        // for non-personalized ads).
-        internal readonly List<KeyValuePair<string, string>> Extras;
-
-        private AdRequest(List<KeyValuePair<string, string>> extras)
-        {
-            Extras = extras;
-        }
-
-        // "(extras: k=v, k=v)" or "(no extras)", as the request reports show it.
-        internal string Describe()
-        {
-            if (Extras.Count == 0)
-            {
-                return "(no extras)";
-            }
-
-            return "(extras: " + string.Join(", ", Extras.Select(e => e.Key + "=" + e.Value)) + ")";
-        }
+        internal string Extras;
 
         public class Builder
         {
-            private readonly List<KeyValuePair<string, string>> _extras = new List<KeyValuePair<string, string>>();
+            string _extras = "";
 
             public Builder AddExtra(string key, string value)
             {
-                _extras.Add(new KeyValuePair<string, string>(key, value));
+                _extras += (_extras.Length > 0 ? ", " : "") + key + "=" + value;
                 return this;
             }
 
-            public AdRequest Build()
-            {
-                return new AdRequest(new List<KeyValuePair<string, string>>(_extras));
-            }
+            public AdRequest Build() => new AdRequest { Extras = _extras.Length > 0 ? "(extras: " + _extras + ")" : "(no extras)" };
         }
     }
 
@@ -83,107 +47,45 @@ namespace GoogleMobileAds.Api
 
     public class BannerView
     {
-        private readonly string _adUnitId;
-        private bool _visible;
-        private bool _destroyed;
-
         public BannerView(string adUnitId, AdSize adSize, AdPosition position)
         {
-            _adUnitId = adUnitId;
         }
 
-        // The real banner appears once it has loaded; here it stays hidden until Show(), and only
-        // changes of visibility are reported (the adapter hides every new banner at once).
-        public void LoadAd(AdRequest request)
-        {
-            if (_destroyed)
-            {
-                return;
-            }
-
-            Host.Report("ads: banner requested " + request.Describe());
-        }
-
-        public void Show()
-        {
-            if (_destroyed || _visible)
-            {
-                return;
-            }
-
-            _visible = true;
-            Host.Report("ads: banner shown");
-        }
-
-        public void Hide()
-        {
-            if (_destroyed || !_visible)
-            {
-                return;
-            }
-
-            _visible = false;
-            Host.Report("ads: banner hidden");
-        }
+        public void LoadAd(AdRequest request) => Host.Report("ads: banner requested " + request.Extras);
+        public void Show() => Host.Report("ads: banner shown");
+        public void Hide() => Host.Report("ads: banner hidden");
 
         public void Destroy()
         {
-            Hide();
-            _destroyed = true;
         }
     }
 
     public class InterstitialAd
     {
-        private readonly string _adUnitId;
-        private bool _loaded;
-        private bool _destroyed;
-
-        public event EventHandler<AdFailedToLoadEventArgs> OnAdFailedToLoad;
-        public event EventHandler<EventArgs> OnAdClosed;
+        bool _loaded;
 
         public InterstitialAd(string adUnitId)
         {
-            _adUnitId = adUnitId;
         }
+
+        public event EventHandler<AdFailedToLoadEventArgs> OnAdFailedToLoad { add { } remove { } } // never fails here
+        public event EventHandler<EventArgs> OnAdClosed;
+        public bool IsLoaded() => _loaded;
+        public void Destroy() => _loaded = false;
 
         public void LoadAd(AdRequest request)
         {
-            if (_destroyed)
-            {
-                return;
-            }
-
-            Host.Report("ads: interstitial requested " + request.Describe());
+            Host.Report("ads: interstitial requested " + request.Extras);
             _loaded = true;
         }
 
-        public bool IsLoaded()
-        {
-            return _loaded && !_destroyed;
-        }
-
-        // The player sees the ad and closes it at once: shown, closed, then OnAdClosed.
+        // The player sees the ad and closes it at once; closing lets the adapter load the next one.
         public void Show()
         {
-            if (!IsLoaded())
-            {
-                return;
-            }
-
             _loaded = false;
             Host.Report("ads: interstitial shown");
             Host.Report("ads: interstitial closed");
-            if (OnAdClosed != null)
-            {
-                OnAdClosed(this, EventArgs.Empty);
-            }
-        }
-
-        public void Destroy()
-        {
-            _destroyed = true;
-            _loaded = false;
+            OnAdClosed?.Invoke(this, EventArgs.Empty);
         }
     }
 }
