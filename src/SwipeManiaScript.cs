@@ -423,7 +423,7 @@ public class SwipeManiaScript : MonoBehaviour
             SoundBase.Instance.PlayOneShot(SoundBase.Instance.itemDestroy[Random.Range(0,SoundBase.Instance.itemDestroy.Length)],true);
             foreach (var fruit2 in ListOfSelectedItems)
             {
-                if (fruit2!=null)
+                if (fruit2!=null && !fruit2.IsDestroing)
                 {
                     fruit2.DestroyFruit();
                 }
@@ -694,6 +694,7 @@ public class SwipeManiaScript : MonoBehaviour
     public void ExitGame()
     {
         SoundBase.Instance.PlayOneShot(SoundBase.Instance.click);
+        _levelStarted = false;
         GodScript.Instance.StopLevel();
     }
     

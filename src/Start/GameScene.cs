@@ -180,9 +180,9 @@ namespace FruitLink.Start
             swipe.Tutorial = Node("Tutorial", game, false);
             swipe.Gratz = new[] { Gratz("Gratz bomb", game), Gratz("Gratz stripe", game), Gratz("Gratz cross", game) };
             swipe.ParentOfFruits = Node("Fruits", game).transform;
-            swipe.ParentOfFruits.position = new Vector3(0, -5, 0);
+            swipe.ParentOfFruits.position = new Vector3(0, -1, 0);
             swipe.ParentOfTempEffects = Node("TempEffects", game).transform;
-            Board(swipe.ParentOfFruits);
+            Board(game);
             swipe.FruiteSprites = ColourNames.Select(c => new Sprite("fruit " + c)).ToArray();
             swipe.FruiteColors = new[]
             {
@@ -279,12 +279,14 @@ namespace FruitLink.Start
             return prefab;
         }
 
-        /// <summary>The board's floor and walls, static colliders below and beside the seven columns.</summary>
-        static void Board(Transform fruits)
+        /// <summary>The board's floor and walls, static colliders below and beside the seven columns (beside the
+        /// board parent, whose children the script destroys). The floor's top lies 5.37 below the lowest fruit that
+        /// FillGameField spawns (seven rows stack 5.32 high), so new fruits fall in from above the field in order.</summary>
+        static void Board(Transform game)
         {
-            Wall("Floor", fruits, new Vector3(0, 1.1f, 0), new Vector2(6, 1));
-            Wall("WallLeft", fruits, new Vector3(-2.85f, 7, 0), new Vector2(1, 12));
-            Wall("WallRight", fruits, new Vector3(2.85f, 7, 0), new Vector2(1, 12));
+            Wall("Floor", game, new Vector3(0, -5.25f, 0), new Vector2(6, 1));
+            Wall("WallLeft", game, new Vector3(-2.85f, 1, 0), new Vector2(1, 12));
+            Wall("WallRight", game, new Vector3(2.85f, 1, 0), new Vector2(1, 12));
         }
 
         static void Wall(string name, Transform parent, Vector3 localPosition, Vector2 size)

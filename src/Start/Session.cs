@@ -111,7 +111,7 @@ namespace FruitLink.Start
                 return Help();
             }
             StringBuilder screen = new StringBuilder();
-            if (note != null)
+            if (!string.IsNullOrEmpty(note))
             {
                 screen.AppendLine("! " + note);
             }
