@@ -694,7 +694,6 @@ public class SwipeManiaScript : MonoBehaviour
     public void ExitGame()
     {
         SoundBase.Instance.PlayOneShot(SoundBase.Instance.click);
-        _levelStarted = false;
         GodScript.Instance.StopLevel();
     }
     

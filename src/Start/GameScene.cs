@@ -156,8 +156,9 @@ namespace FruitLink.Start
             Button("previous page", Node("ButtonPrevious", map), god.UiPreviousPageButton);
             Button("main menu", Node("ButtonMainMenu", map), () => god.ShowWindow(god.MenuMain));
 
-            // The game: HUD, board and windows of a level.
-            SwipeManiaScript swipe = Node("SwipeMania", null).AddComponent<SwipeManiaScript>();
+            // The game: HUD, board and windows of a level. The game script lives on the Game
+            // object, so it runs only while a level is on screen.
+            SwipeManiaScript swipe = god.Game.AddComponent<SwipeManiaScript>();
             _swipe = swipe;
             god.SwipeManiaGame = swipe;
             Transform hud = god.PanelTop.transform;
