@@ -189,19 +189,29 @@ namespace FruitLink.Start
             return help.ToString();
         }
 
-        /// <summary>What was heard, opened or reported since the last print; a run of one sound is folded.</summary>
+        /// <summary>
+        /// What was heard, opened or reported since the last print; a run of sounds is folded into
+        /// one entry that counts each clip.
+        /// </summary>
         static void Happened(StringBuilder screen)
         {
             List<string> reports = Host.TakeReports();
             for (int i = 0; i < reports.Count; i++)
             {
-                int run = 1;
-                while (reports[i].StartsWith("sound: ") && i + run < reports.Count && reports[i + run] == reports[i])
+                List<string> run = new List<string>();
+                while (i < reports.Count && reports[i].StartsWith("sound: "))
                 {
-                    run++;
+                    run.Add(reports[i++].Substring("sound: ".Length));
                 }
-                screen.AppendLine("  > " + reports[i] + (run > 1 ? " x" + run : ""));
-                i += run - 1;
+                if (run.Count > 0)
+                {
+                    screen.AppendLine("  > sound: " + string.Join(", ", run.Distinct().Select(clip =>
+                        clip + (run.Count(c => c == clip) > 1 ? " x" + run.Count(c => c == clip) : ""))));
+                }
+                if (i < reports.Count)
+                {
+                    screen.AppendLine("  > " + reports[i]);
+                }
             }
         }
     }

@@ -104,7 +104,7 @@ namespace FruitLink.Tests
             Settled(launch);
             string one = launch.Run(Chain(screen, 1));
             Assert.Contains("score 0  linked 1", one);
-            Assert.Contains("> sound: wrongMatch", one);
+            Assert.Matches("> sound: .*wrongMatch", one);
             Assert.Equal(Board(screen), Board(one));
             int score = 0;
             foreach (int n in new[] { 5, 4, 3 })
@@ -116,7 +116,7 @@ namespace FruitLink.Tests
                 Settled(launch);
             }
             screen = launch.Run(Chain(screen, 2));
-            Assert.Contains("> sound: wrongMatch", screen);
+            Assert.Matches("> sound: .*wrongMatch", screen);
             Assert.Equal(score -= 10, Score(screen));
             foreach (bool sameColour in new[] { true, false })
             {
