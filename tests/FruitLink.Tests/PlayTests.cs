@@ -186,6 +186,16 @@ namespace FruitLink.Tests
             return screen;
         }
 
+        /// <summary>The disintegration seeds of the win window's shown stars (StarUi gives each show a fresh one).</summary>
+        static float[] StarSeeds(Launch launch)
+        {
+            dynamic god = launch.Type("GodScript").GetField("Instance").GetValue(null);
+            object window = god.MenuWin;
+            Array stars = (Array)window.GetType().GetMethod("GetComponentsInChildren").MakeGenericMethod(launch.Type("_2dxFX_DesintegrationFX")).Invoke(window, new object[] { false });
+            Assert.All(stars.Cast<dynamic>(), star => Assert.Equal(1f, (float)star.Desintegration));
+            return stars.Cast<dynamic>().Select(star => (float)star.Seed).ToArray();
+        }
+
         [Fact]
         public void StarsFollowTheGoalAndAWinIsKeptAndSaved()
         {
@@ -199,9 +209,12 @@ namespace FruitLink.Tests
                 string won = launch.Run("wait 2", "key Escape");
                 Assert.Contains("You win! Level 1, best " + first + ", target 1500, score " + first + ", stars ***", won);
                 Assert.DoesNotContain("Paused", won);
+                float[] seeds = StarSeeds(launch);
+                Assert.All(seeds, seed => Assert.InRange(seed, 0.01f, 1f));
                 int second = Score(PlayToTheEnd(launch, launch.Run("click win restart", "wait 2", "tap 540 960")));
                 best = Math.Max(first, second).ToString();
                 Assert.Contains("You win! Level 1, best " + best + ", target 1500, score " + second, launch.Run("wait 2"));
+                Assert.NotEqual(seeds, StarSeeds(launch));
                 Assert.Contains("Level 2  goal 1600", launch.Run("click win next"));
                 Assert.Contains("1 won ***           2 open ...", launch.Run("wait 2", "click pause", "click exit"));
             }
