@@ -211,11 +211,7 @@ namespace FruitLink.Start
             resolution.MaxWidening = 1.2f;
             resolution.Screens = _screens.Cast<Transform>().Select(t => t.gameObject).ToArray();
 
-            for (int n = 1; n <= 500; n++)
-            {
-                int level = n;
-                Buttons["level " + level] = new KeyValuePair<GameObject, Action>(null, () => PressLevel(level));
-            }
+            Buttons["level N"] = new KeyValuePair<GameObject, Action>(god.MenuSelectLevel, null);
         }
 
         static AudioClip[] Clips(string name, int count)
@@ -343,23 +339,19 @@ namespace FruitLink.Start
             onValueChanged(value);
         }
 
-        void PressLevel(int level)
-        {
-            MapInf button = GodScript.MapsInMenu != null && level <= GodScript.MapsInMenu.Count ? GodScript.MapsInMenu[level - 1] : null;
-            if (button == null || !button.gameObject.activeInHierarchy)
-            {
-                Host.Report("level " + level + " is not on this page");
-                return;
-            }
-            button.PlayLevel();
-        }
-
         public override Action Find(string name, out string why)
         {
             if (name == "close" && !(_god.MenuSettings.activeSelf || _god.MenuPrivacy.activeSelf || _god.MenuPrivacyADs.activeSelf))
             {
                 why = "nothing is open to close";
                 return null;
+            }
+            if (name.StartsWith("level ") && int.TryParse(name.Substring(6), out int number))
+            {
+                // A level button of the map: MapsInMenu is indexed by level number - 1.
+                MapInf level = GodScript.MapsInMenu?.ElementAtOrDefault(number - 1);
+                why = level != null && level.gameObject.activeInHierarchy ? null : "level " + number + " is not on screen";
+                return why == null ? level.PlayLevel : null;
             }
             if (name.StartsWith("language "))
             {
