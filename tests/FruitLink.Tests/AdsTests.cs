@@ -41,7 +41,7 @@ namespace FruitLink.Tests
         }
 
         /// <summary>Level 1 started from the map, begun with a tap, then paused and exited, as often as asked.</summary>
-        static string Play(Launch launch, int starts)
+        internal static string Play(Launch launch, int starts)
         {
             return All(launch, Enumerable.Repeat(new[] { "click level 1", "wait 1.1", "tap 540 960", "click pause", "click exit" }, starts).SelectMany(c => c).ToArray());
         }

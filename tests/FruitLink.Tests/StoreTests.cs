@@ -12,12 +12,7 @@ namespace FruitLink.Tests
         static string StartLevels(Launch launch, int times)
         {
             launch.Run("wait 30", "click play");
-            string screen = "";
-            for (int i = 0; i < times; i++)
-            {
-                screen += launch.Run("click level 1") + launch.Run("wait 1", "tap 540 960", "click pause", "click exit");
-            }
-            return screen + launch.Run("click main menu");
+            return AdsTests.Play(launch, times) + launch.Run("click main menu");
         }
 
         /// <summary>Test code alone plays the store answering paid: it hands the listener a completed purchase.</summary>
@@ -76,10 +71,7 @@ namespace FruitLink.Tests
             using (Launch launch = new Launch(data))
             {
                 launch.Run("wait 30", "click play");
-                for (int i = 0; i < 2; i++)
-                {
-                    launch.Run("click level 1", "wait 1", "tap 540 960", "click pause", "click exit");
-                }
+                AdsTests.Play(launch, 2);
                 Assert.Contains("> ads: banner shown", launch.Run("click level 1"));
                 StoreAnswersPaid(launch);
                 Assert.Contains("> ads: banner hidden", launch.Run("show"));
