@@ -20,21 +20,17 @@ namespace FruitLink.Start
 
         readonly GodScript _god;
         readonly SwipeManiaScript _swipe;
-        readonly MyApp _app;
-        readonly MyAds _ads;
         readonly Transform _screens;
         readonly Toggle _musicToggle;
         readonly Toggle _soundToggle;
         readonly my_button_language _language;
         readonly TextMeshProUGUI _privacyStatus;
         readonly Button _privacyButton;
-        readonly GameObject _crossPromoButton;
         string _languageName;
 
         public GameScene()
         {
             MyApp app = Node("MyApp", null).AddComponent<MyApp>();
-            _app = app;
 
             GameObject camera = Node("Main Camera", null);
             camera.tag = "MainCamera";
@@ -89,7 +85,6 @@ namespace FruitLink.Start
             Button("no-ads", god.ButtonNoAds, noAds.BuyButton);
             CrossPromo crossPromo = god.MenuMain.AddComponent<CrossPromo>();
             crossPromo.AztecButton = Node("CrossPromoButton", main);
-            _crossPromoButton = crossPromo.AztecButton;
             Button("cross promo", crossPromo.AztecButton, crossPromo.AdsAztec);
             Button("back", Node("ButtonBack", god.MenuCrossPromo.transform), () => god.ShowWindow(god.MenuMain));
 
@@ -127,7 +122,6 @@ namespace FruitLink.Start
 
             GameObject adsObject = Node("MyAds", null);
             MyAds ads = adsObject.AddComponent<MyAds>();
-            _ads = ads;
             ads.GDPRWindow = god.MenuPrivacyADs;
             ads.TrackingStatusNotice = _privacyStatus;
             ads.TrackingSettingsUIButton = _privacyButton;
