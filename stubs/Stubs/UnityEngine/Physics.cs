@@ -114,10 +114,7 @@ namespace UnityEngine
             return (Collider2D)world.TestPoint(new AVector2(point.x, point.y))?.Body.Tag;
         }
     }
-}
 
-namespace UnityEngine
-{
     public sealed class BoxCollider2D : Collider2D
     {
         public Vector2 size = new Vector2(1, 1);
@@ -136,7 +133,6 @@ namespace UnityEngine
     {
         None = 0,
         FreezePositionX = 1,
-        FreezePositionY = 2,
         FreezeRotation = 4
     }
 
