@@ -385,11 +385,11 @@ public class GodScript : MonoBehaviour
     // get level by its number
     public Map GetLevel(int levelNumber)
     {
-        // Numbers above the count become 0 and negatives become the count, e.g. with 30 levels, -1
-        // looks up level 30. Returns null when no level has the resulting number.
+        // Numbers above the count wrap to the first level and negatives to the last, e.g. with 30 levels,
+        // 31 looks up level 1 and -1 looks up level 30. Returns null when no level has the resulting number.
         if (levelNumber > _maps.Count)
         {
-            levelNumber = 0;
+            levelNumber = 1;
         }
 
         if (levelNumber < 0)

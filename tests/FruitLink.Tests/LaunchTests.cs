@@ -49,6 +49,23 @@ namespace FruitLink.Tests
         }
 
         [Fact]
+        public void LevelNumbersPastEitherEndWrapToTheOtherEnd()
+        {
+            using (Launch launch = new Launch(Launch.NewData()))
+            {
+                Type god = launch.Type("GodScript");
+                object instance = god.GetField("Instance").GetValue(null);
+                Func<int, object> number = n =>
+                {
+                    object map = god.GetMethod("GetLevel").Invoke(instance, new object[] { n });
+                    return map.GetType().GetField("LevelNumber").GetValue(map);
+                };
+                Assert.Equal(1, number(501));
+                Assert.Equal(500, number(-1));
+            }
+        }
+
+        [Fact]
         public void LevelMapPagesWrapAndTheWKeyWinsEveryLevel()
         {
             using (Launch launch = new Launch(Launch.NewData()))
