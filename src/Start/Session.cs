@@ -205,8 +205,8 @@ namespace FruitLink.Start
                 }
                 if (run.Count > 0)
                 {
-                    screen.AppendLine("  > sound: " + string.Join(", ", run.Distinct().Select(clip =>
-                        clip + (run.Count(c => c == clip) > 1 ? " x" + run.Count(c => c == clip) : ""))));
+                    screen.AppendLine("  > sound: " + string.Join(", ", run.GroupBy(clip => clip).Select(clip =>
+                        clip.Key + (clip.Count() > 1 ? " x" + clip.Count() : ""))));
                 }
                 if (i < reports.Count)
                 {
