@@ -14,10 +14,15 @@ namespace FruitLink.Tests
             return (int)launch.Type("Selmezo.App.MyApp").GetProperty("AppLaunchCnt", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
         }
 
-        static string Level(Launch launch, int number)
+        static object GetLevel(Launch launch, int number)
         {
             Type god = launch.Type("GodScript");
-            object map = god.GetMethod("GetLevel").Invoke(god.GetField("Instance").GetValue(null), new object[] { number });
+            return god.GetMethod("GetLevel").Invoke(god.GetField("Instance").GetValue(null), new object[] { number });
+        }
+
+        static string Level(Launch launch, int number)
+        {
+            object map = GetLevel(launch, number);
             Type type = map.GetType();
             int[] colours = (int[])type.GetField("ColorsOfFruits").GetValue(map);
             return string.Join(" ", new[] { "TargetScore", "LimitTime", "Freeze", "CountBombs", "CountStripes", "Locked" }
@@ -53,15 +58,11 @@ namespace FruitLink.Tests
         {
             using (Launch launch = new Launch(Launch.NewData()))
             {
-                Type god = launch.Type("GodScript");
-                object instance = god.GetField("Instance").GetValue(null);
-                Func<int, object> number = n =>
+                foreach ((int asked, int got) in new[] { (501, 1), (-1, 500) })
                 {
-                    object map = god.GetMethod("GetLevel").Invoke(instance, new object[] { n });
-                    return map.GetType().GetField("LevelNumber").GetValue(map);
-                };
-                Assert.Equal(1, number(501));
-                Assert.Equal(500, number(-1));
+                    object map = GetLevel(launch, asked);
+                    Assert.Equal(got, map.GetType().GetField("LevelNumber").GetValue(map));
+                }
             }
         }
 
