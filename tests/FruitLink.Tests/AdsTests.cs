@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -166,6 +167,26 @@ namespace FruitLink.Tests
             finally
             {
                 Console.SetError(stderr);
+            }
+        }
+
+        [Fact]
+        public void ALocationServiceThatNeverAnswersDoesNotStopTheFrames()
+        {
+            TcpListener silent = new TcpListener(IPAddress.Loopback, Port);
+            silent.Start();
+            try
+            {
+                using (Launch launch = new Launch(Launch.NewData()))
+                {
+                    Stopwatch watch = Stopwatch.StartNew();
+                    Assert.Contains("Level map:", launch.Run("wait 3", "click play"));
+                    Assert.True(watch.Elapsed < TimeSpan.FromSeconds(30), "the lookup held the game for " + watch.Elapsed);
+                }
+            }
+            finally
+            {
+                silent.Stop();
             }
         }
     }

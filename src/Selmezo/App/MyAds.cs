@@ -660,11 +660,14 @@ namespace Selmezo.App
 
 
                 var webClient = new WebClient();
+                // The download runs beside the game; the frames go on until it ends.
+                var download = webClient.DownloadStringTaskAsync(locationServiceUrl);
+                yield return new WaitUntil(() => download.IsCompleted);
                 string locationResponse = string.Empty;
 
                 try
                 {
-                    locationResponse = webClient.DownloadString(locationServiceUrl);
+                    locationResponse = download.GetAwaiter().GetResult();
                     Debug.Log(Tag + " Raw location response: " + locationResponse);
 
                     switch (serviceNumber)
@@ -717,6 +720,10 @@ namespace Selmezo.App
                 {
                     Debug.LogException(e);
                     debugException = e;
+                }
+                finally
+                {
+                    webClient.Dispose();
                 }
             }
 

@@ -295,4 +295,27 @@ namespace UnityEngine
             this.seconds = seconds;
         }
     }
+
+    /// <summary>
+    /// Resumes the coroutine in the first frame where the predicate holds. The start steps frames
+    /// faster than a device does, so a frame that waits here gives outside work (a download) up to
+    /// one frame of real time, as a frame of 1/60 s would.
+    /// </summary>
+    public sealed class WaitUntil : IEnumerator
+    {
+        readonly Func<bool> predicate;
+
+        public WaitUntil(Func<bool> predicate)
+        {
+            this.predicate = predicate;
+        }
+
+        public object Current => null;
+
+        public bool MoveNext() => !System.Threading.SpinWait.SpinUntil(predicate, (int)(Host.FrameTime * 1000));
+
+        public void Reset()
+        {
+        }
+    }
 }
