@@ -28,7 +28,7 @@ namespace FruitLink.Tests
             Environment.SetEnvironmentVariable("http_proxy", "http://127.0.0.1:" + Port);
         }
 
-        static LocationServer Server(string country)
+        internal static LocationServer Server(string country)
         {
             LocationServer server = new LocationServer(Port, new Dictionary<string, string> { ["127.0.0.1"] = country });
             server.Start();
@@ -138,7 +138,7 @@ namespace FruitLink.Tests
         }
 
         [Fact]
-        public void WithNoLocationServerTheErrorsAreLoggedTheRetriesWaitAndTheGameGoesOn()
+        public void WithNoLocationServerTheErrorsAreLoggedTheRetriesWaitAndTheGameGoesOnAndTheUserIsAsked()
         {
             TextWriter stderr = Console.Error;
             StringWriter log = new StringWriter();
@@ -161,7 +161,8 @@ namespace FruitLink.Tests
                     string second = launch.Run("wait 14");
                     Assert.Equal(6, errors());
                     Assert.Contains("CountryError2=Connection refused", second);
-                    Assert.Contains("> ads: interstitial requested (no extras)", second);
+                    Assert.DoesNotContain("> ads:", second);
+                    Assert.Contains("may ads be personalised?", launch.Run("click main menu", "click privacy", "click privacy settings"));
                 }
             }
             finally

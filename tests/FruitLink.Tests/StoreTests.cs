@@ -30,6 +30,7 @@ namespace FruitLink.Tests
         [Fact]
         public void NoAdsButtonShowsAfterThreeStartsAndTheStoreAnswersUnpaid()
         {
+            using (AdsTests.Server("US"))
             using (Launch launch = new Launch(Launch.NewData()))
             {
                 Assert.DoesNotContain("[no-ads]", StartLevels(launch, 2));
@@ -68,6 +69,7 @@ namespace FruitLink.Tests
         public void PaidNoAdsTurnsAdsOffForGood()
         {
             string data = Launch.NewData();
+            using (AdsTests.Server("US"))
             using (Launch launch = new Launch(data))
             {
                 launch.Run("wait 30", "click play");

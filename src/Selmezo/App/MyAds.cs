@@ -514,7 +514,8 @@ namespace Selmezo.App
                     }
                 }
 
-                if (!isUserInEU)
+                // An unknown location is not taken as outside the EU: the user is asked then.
+                if (_isLocationDetected && !isUserInEU)
                 {
                     _thisAppTrackingNoticeStatus = trackingStatuses.EnabledSystem;
                     _isPreInitialized = true;
