@@ -328,6 +328,7 @@ namespace Selmezo.App
                 {
                     Debug.LogWarning($"{Tag} MyAds was not preInitialized yet");
                     StartCoroutine(PreInitCourutine());
+                    callback?.Invoke();
                     return;
                 }
                 else
@@ -833,6 +834,10 @@ namespace Selmezo.App
                 else
                 {
                     Debug.LogWarning(Tag + " cant receive UI answer now");
+                    // No answer can come from a window that is not shown: this request ends, the next one asks again.
+                    _isUserAnswerUIRecieving = false;
+                    callback?.Invoke();
+                    yield break;
                 }
             }
             else
