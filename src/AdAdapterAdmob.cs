@@ -100,6 +100,7 @@ public class AdAdapterAdmob : AdAdapterBase
         }
 
         _interstitial = new InterstitialAd(InterstitialId);
+        _interstitialFailedToLoad = false;
         _interstitial.OnAdFailedToLoad += HandleInterstitialFailedToLoad;
         _interstitial.OnAdClosed += HandleInterstitialClosed;
         var adRequest = GetRequest();

@@ -70,8 +70,12 @@ public class FileUtils {
         BinaryFormatter binaryFormatter = new BinaryFormatter();
         binaryFormatter.Binder = new MapSerializationBinder();
         FileStream filestream = File.Open(_path, FileMode.Open);
-        tempListOfMaps = (List<Map>)binaryFormatter.Deserialize(filestream);
-        filestream.Close();
+        try {
+            tempListOfMaps = (List<Map>)binaryFormatter.Deserialize(filestream);
+        }
+        finally {
+            filestream.Close();
+        }
 
         return tempListOfMaps;
     }

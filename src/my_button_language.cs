@@ -54,11 +54,11 @@ public class my_button_language : MonoBehaviour
             case "French":
                 SelectedImage.sprite = Fr;
                 break;
-            case "German":
             case "Spanish":
                 SelectedImage.sprite = Sp;
                 break;
-            // Languages without their own sprite, such as Chinese, show the English flag.
+            // Languages without their own sprite, such as German and Chinese, show the English flag.
+            case "German":
             default:
                 SelectedImage.sprite = En;
                 break;

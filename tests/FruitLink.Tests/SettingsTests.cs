@@ -38,7 +38,7 @@ namespace FruitLink.Tests
                 using (Launch launch = new Launch(Launch.NewData()))
                 {
                     Assert.Contains("subject: Hot Pie : Weihnachts-Match-3", launch.Run("click share"));
-                    Assert.Contains("language German (flag Spanish)", launch.Run("click settings"));
+                    Assert.Contains("language German (flag English)", launch.Run("click settings"));
                     Assert.Contains("language English (flag English)", launch.Run("click language klingon"));
                     Assert.Contains("language Chinese (flag English)", launch.Run("click language chinese"));
                 }

@@ -193,8 +193,10 @@ namespace Selmezo.App
                             {
                                 // The chooser lets the user pick the sharing app each time, with
                                 // the given title shown above the list.
-                                var chooser = clazz.CallStatic<AndroidJavaObject>("createChooser", intent, shareTitle);
-                                currentActivity.Call("startActivity", chooser);
+                                using (var chooser = clazz.CallStatic<AndroidJavaObject>("createChooser", intent, shareTitle))
+                                {
+                                    currentActivity.Call("startActivity", chooser);
+                                }
                             }
                             else
                             {
