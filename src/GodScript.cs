@@ -147,15 +147,15 @@ public class GodScript : MonoBehaviour
     }
 
     //make level object
-    void MakeLevelInList(Map Level, Transform parenTransform)
+    void MakeLevelInList(Map Level, Transform parentTransform)
     {
-        var temp = Instantiate(LevelPrefab);
-        temp.transform.SetParent(parenTransform);
-        temp.transform.localPosition = new Vector3(0, 0, 0);
-        temp.transform.localScale = new Vector3(1, 1, 1);
-        temp.name = Level.LevelNumber.ToString();
-        temp.GetComponent<MapInf>().SetupLevel(Level);
-        MapsInMenu.Add(temp.GetComponent<MapInf>());
+        var levelObject = Instantiate(LevelPrefab);
+        levelObject.transform.SetParent(parentTransform);
+        levelObject.transform.localPosition = new Vector3(0, 0, 0);
+        levelObject.transform.localScale = new Vector3(1, 1, 1);
+        levelObject.name = Level.LevelNumber.ToString();
+        levelObject.GetComponent<MapInf>().SetupLevel(Level);
+        MapsInMenu.Add(levelObject.GetComponent<MapInf>());
     }
 
     public void UiNextPageButton()
@@ -259,7 +259,7 @@ public class GodScript : MonoBehaviour
         // Kept in a field because the interstitial callback takes no arguments.
         _levelToPlayAfterADs = levelToPlay;
 
-        if (NeedToShoAds() && (Selmezo.App.MyAds.Instance != null) && (showInterstitial))
+        if (NeedToShowAds() && (Selmezo.App.MyAds.Instance != null) && (showInterstitial))
         {
             Selmezo.App.MyAds.Instance.ShowInterstitial(PlayLevelAfterAds);
         }
@@ -282,7 +282,7 @@ public class GodScript : MonoBehaviour
         PlayerPrefs.Save();
         SwipeManiaGame.StartLevel(_levelToPlayAfterADs);
 
-        if ((NeedToShoAds()) && (Selmezo.App.MyAds.Instance != null))
+        if ((NeedToShowAds()) && (Selmezo.App.MyAds.Instance != null))
         {
             Selmezo.App.MyAds.Instance.ShowBanner();
         }
@@ -293,7 +293,7 @@ public class GodScript : MonoBehaviour
         // Map music is switched before the interstitial, so it plays during and after the ad.
         MusicBase.Instance.PlayMusic(MusicType.Map);
 
-        if (NeedToShoAds() && (Selmezo.App.MyAds.Instance != null))
+        if (NeedToShowAds() && (Selmezo.App.MyAds.Instance != null))
         {
             Selmezo.App.MyAds.Instance.ShowInterstitial(StopLevelAfterADs);
         }
@@ -416,7 +416,7 @@ public class GodScript : MonoBehaviour
         _levelGetter.SaveAllLevels(_maps);
     }
 
-    private bool NeedToShoAds()
+    private bool NeedToShowAds()
     {
         if (StartCountValue >= 3)
         {
@@ -430,7 +430,7 @@ public class GodScript : MonoBehaviour
     {
         // Shown only when the ad object exists, it reports that ads are needed, and the start
         // threshold has been reached.
-        if ((Selmezo.App.MyAds.Instance != null) && (Selmezo.App.MyAds.Instance.NeedToShowAds) && NeedToShoAds())
+        if ((Selmezo.App.MyAds.Instance != null) && (Selmezo.App.MyAds.Instance.NeedToShowAds) && NeedToShowAds())
         {
             ButtonNoAds.SetActive(true);
         }

@@ -93,9 +93,9 @@ public class MusicBase : MonoBehaviour
 
     #region Methods - Music - Setup
 
-    public void PlayMusic(MusicType newType, int chanel = 1)
+    public void PlayMusic(MusicType newType, int channel = 1)
     {
-        AudioClip _newClip;
+        AudioClip newClip;
 
         switch (newType)
         {
@@ -103,64 +103,64 @@ public class MusicBase : MonoBehaviour
                 // Every call moves to the next track. When it resolves to the clip already
                 // playing, that clip carries on without restarting.
                 MusicMapNumber++;
-                _newClip = MusicMap[MusicMapNumber];
+                newClip = MusicMap[MusicMapNumber];
                 break;
             case MusicType.Match3:
                 MusicMatch3Number++;
-                _newClip = MusicMatch3[MusicMatch3Number];
+                newClip = MusicMatch3[MusicMatch3Number];
                 break;
             default:
                 throw new ArgumentOutOfRangeException("newType", newType, null);
         }
 
-        AudioSource _selectedAudioSorce;
-        switch (chanel)
+        AudioSource selectedAudioSource;
+        switch (channel)
         {
             case 1:
-                _selectedAudioSorce = _musicAudioSourceMain;
+                selectedAudioSource = _musicAudioSourceMain;
                 break;
             case 2:
-                _selectedAudioSorce = _musicAudioSourceBackGround;
+                selectedAudioSource = _musicAudioSourceBackGround;
                 break;
             // Any channel other than 1 uses the background source.
             default:
-                _selectedAudioSorce = _musicAudioSourceBackGround;
+                selectedAudioSource = _musicAudioSourceBackGround;
                 break;
         }
 
-        if (_selectedAudioSorce.clip != _newClip)
+        if (selectedAudioSource.clip != newClip)
         {
-            _selectedAudioSorce.Stop();
-            _selectedAudioSorce.clip = _newClip;
-            _selectedAudioSorce.loop = true;
+            selectedAudioSource.Stop();
+            selectedAudioSource.clip = newClip;
+            selectedAudioSource.loop = true;
         }
 
-        if (_selectedAudioSorce.isPlaying == false)
+        if (selectedAudioSource.isPlaying == false)
         {
-            _selectedAudioSorce.Play();
+            selectedAudioSource.Play();
         }
     }
 
-    public void StopMusic(int chanel = -1)
+    public void StopMusic(int channel = -1)
     {
-        AudioSource _audioSource;
-        switch (chanel)
+        AudioSource audioSource;
+        switch (channel)
         {
             case 1:
-                _audioSource = _musicAudioSourceMain;
+                audioSource = _musicAudioSourceMain;
                 break;
             case 2:
-                _audioSource = _musicAudioSourceBackGround;
+                audioSource = _musicAudioSourceBackGround;
                 break;
             // The default of -1 stops both sources.
             default:
-                _audioSource = null;
+                audioSource = null;
                 break;
         }
 
-        if (_audioSource != null)
+        if (audioSource != null)
         {
-            _audioSource.Stop();
+            audioSource.Stop();
         }
         else
         {

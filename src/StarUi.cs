@@ -8,20 +8,20 @@ public class StarUi : MonoBehaviour
     /// </summary>
     private void OnEnable()
     {
-        _2dxFX_DesintegrationFX foobar = GetComponent<_2dxFX_DesintegrationFX>();
-        if (foobar != null)
+        _2dxFX_DesintegrationFX effect = GetComponent<_2dxFX_DesintegrationFX>();
+        if (effect != null)
         {
-            foobar.Seed = Random.Range(0.01f, 1f);
-            foobar.Desintegration = 1f;
+            effect.Seed = Random.Range(0.01f, 1f);
+            effect.Desintegration = 1f;
         }
     }
 
     private void OnDisable()
     {
-        _2dxFX_DesintegrationFX foobar = GetComponent<_2dxFX_DesintegrationFX>();
-        if(foobar != null)
+        _2dxFX_DesintegrationFX effect = GetComponent<_2dxFX_DesintegrationFX>();
+        if(effect != null)
         {
-            foobar.Desintegration = 1f;
+            effect.Desintegration = 1f;
         }
     }
 }

@@ -92,10 +92,10 @@ public class SwipeManiaScript : MonoBehaviour
             gratz.transform.GetChild(0).gameObject.SetActive(false);
         }
         
-        int z = BackGroundSprite.Length;
+        int backgroundsCount = BackGroundSprite.Length;
         int bgChangeEndValue = 5;
-        int x = (int)(((float)_currentLevel.LevelNumber/bgChangeEndValue)%z);
-        GameBackGround.sprite = BackGroundSprite[x];
+        int backgroundIndex = (int)(((float)_currentLevel.LevelNumber/bgChangeEndValue)%backgroundsCount);
+        GameBackGround.sprite = BackGroundSprite[backgroundIndex];
         _isHold = false;
         DestroyAllItems();
         FillGameField(true);
@@ -349,8 +349,8 @@ public class SwipeManiaScript : MonoBehaviour
             return 90f;
         }
 
-        var midPos = (obj.X - selected.X) * (obj.Y - selected.Y);
-        if (midPos < 0)
+        var diagonal = (obj.X - selected.X) * (obj.Y - selected.Y);
+        if (diagonal < 0)
         {
             return 45;
         }
@@ -383,9 +383,9 @@ public class SwipeManiaScript : MonoBehaviour
 
     void DestroyAllItems() 
     {
-        foreach (Transform VARIABLE in ParentOfFruits)
+        foreach (Transform child in ParentOfFruits)
         {
-            Destroy(VARIABLE.gameObject); 
+            Destroy(child.gameObject); 
         }
     }
 
@@ -393,11 +393,11 @@ public class SwipeManiaScript : MonoBehaviour
     {
         var countItems = ListOfSelectedItems.Count;
         var countCurItems = 0;
-        foreach (var VARIABLE in ListOfSelectedItems)
+        foreach (var fruit in ListOfSelectedItems)
         {
-            if (VARIABLE!=null)
+            if (fruit!=null)
             {
-                if (VARIABLE.ItemType==boosterItemTypes.None)
+                if (fruit.ItemType==boosterItemTypes.None)
                 {
                     countCurItems++;
                 }
@@ -421,11 +421,11 @@ public class SwipeManiaScript : MonoBehaviour
         if ((ListOfSelectedItems.Count >= 2 && countCurItems > 1) || ListOfSelectedItems.Count >= 3)
         {
             SoundBase.Instance.PlayOneShot(SoundBase.Instance.itemDestroy[Random.Range(0,SoundBase.Instance.itemDestroy.Length)],true);
-            foreach (var fruit2 in ListOfSelectedItems)
+            foreach (var fruit in ListOfSelectedItems)
             {
-                if (fruit2!=null && !fruit2.IsDestroing)
+                if (fruit!=null && !fruit.IsDestroing)
                 {
-                    fruit2.DestroyFruit();
+                    fruit.DestroyFruit();
                 }
             }
             AddBooster(ListOfSelectedItems.Count);
@@ -660,18 +660,18 @@ public class SwipeManiaScript : MonoBehaviour
 
     void CreateFruit(int colorIndex, boosterItemTypes Type, int x, int y, Vector3 localPositionInWorld)
     {
-        var second = Instantiate(FruitsPrefab);
-        second.transform.parent = ParentOfFruits;
-        second.transform.localPosition = localPositionInWorld;
-        second.transform.localScale = Vector3.one;
+        var fruitObject = Instantiate(FruitsPrefab);
+        fruitObject.transform.parent = ParentOfFruits;
+        fruitObject.transform.localPosition = localPositionInWorld;
+        fruitObject.transform.localScale = Vector3.one;
 
-        var fr2 = second.GetComponent<Fruit>();
-        fr2.ColorId = _currentLevel.ColorsOfFruits[colorIndex];
-        fr2.FruitSprite.sprite = FruiteSprites[fr2.ColorId-1];
-        fr2.X = x;
-        fr2.Y = y;
-        fr2.ItemType = Type;
-        Fruit.FruitMap[x,y] = fr2; 
+        var fruit = fruitObject.GetComponent<Fruit>();
+        fruit.ColorId = _currentLevel.ColorsOfFruits[colorIndex];
+        fruit.FruitSprite.sprite = FruiteSprites[fruit.ColorId-1];
+        fruit.X = x;
+        fruit.Y = y;
+        fruit.ItemType = Type;
+        Fruit.FruitMap[x,y] = fruit; 
     }
 
 

@@ -29,21 +29,21 @@ public class my_button_language : MonoBehaviour
         }
     }
 
-    public void my_set_language(string temp_lang)
+    public void my_set_language(string language)
     {
-        if(temp_lang == "Auto")
+        if(language == "Auto")
         {
-            temp_lang = my_get_language_auto();
+            language = my_get_language_auto();
         }
 
         // Names the localization does not know fall back to English.
-        if (!LocalizationManager.HasLanguage(temp_lang, true, true, true))
+        if (!LocalizationManager.HasLanguage(language, true, true, true))
         {
-            temp_lang = "English";
+            language = "English";
         }
 
-        LocalizationManager.CurrentLanguage = temp_lang;
-        PlayerPrefs.SetString("my_language", temp_lang);
+        LocalizationManager.CurrentLanguage = language;
+        PlayerPrefs.SetString("my_language", language);
         PlayerPrefs.Save();
 
         switch (LocalizationManager.CurrentLanguage)

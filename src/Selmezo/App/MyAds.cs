@@ -76,7 +76,7 @@ namespace Selmezo.App
         private readonly string _paramLocationErrorIsXX = "*ErrorCountryXX*";
         private readonly string _paramLocationErrorIsNo2Chars = "*ErrorCountryNo2Chars*";  // wrong code
 
-        private string[] _euСountries = new string[] {
+        private string[] _euCountries = new string[] {
 
                         "LI", // "Lichtenstein"
                         "NO", // "Norway"
@@ -506,7 +506,7 @@ namespace Selmezo.App
                 }
 
                 bool isUserInEU = false;
-                foreach (string euCountry in _euСountries)
+                foreach (string euCountry in _euCountries)
                 {
                     if (Equals(_paramLocation, euCountry))
                     {
