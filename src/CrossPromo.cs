@@ -13,10 +13,10 @@ public class CrossPromo : MonoBehaviour {
     /// </summary>
     private bool IsAztecPressed {
         get {
-            return PlayerPrefs.GetInt("adsAztec", 0) == 1 ? true : false;
+            return PlayerPrefs.GetInt("adsAztec", 0) == 1;
         }
         set {
-            PlayerPrefs.SetInt("adsAztec", value == true ? 1 : 0);
+            PlayerPrefs.SetInt("adsAztec", value ? 1 : 0);
             PlayerPrefs.Save();
         }
     }

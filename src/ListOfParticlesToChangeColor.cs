@@ -11,7 +11,7 @@ public class ListOfParticlesToChangeColor : MonoBehaviour
          for (int i = 0; i < ParticleSystems.Length; i++)
          {
             var main = ParticleSystems[i].main;
-            main.startColor = (Color)newColor;
+            main.startColor = newColor;
          }
       }
       

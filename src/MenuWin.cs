@@ -132,7 +132,7 @@ public class MenuWin : MonoBehaviour
         // one step, the second star waits for the next step.
         for (int i = 0; i <= currentScore; i += oneStep)
         {
-            CurrentScoreField.text = string.Empty + i;
+            CurrentScoreField.text = i.ToString();
 
             if (!star1 && currentStars >= 1 && i >= valueToShowStar1)
             {
@@ -157,7 +157,7 @@ public class MenuWin : MonoBehaviour
         }
 
         //Ставим последний счет
-        CurrentScoreField.text = string.Empty + currentScore;
+        CurrentScoreField.text = currentScore.ToString();
     }
 
     public void UiButtonRestart()

@@ -44,9 +44,9 @@ public class ScreenResolution : MonoBehaviour
     /// </summary>
     private void ScaleScreens()
     {
-        float ratio = (float)InternalYHeigth / (float)InternalXWidth;
+        float ratio = (float)InternalYHeigth / InternalXWidth;
 
-        float ratioScale = (float)Screen.height / (float)Screen.width;
+        float ratioScale = (float)Screen.height / Screen.width;
 
         float scale = 1;
         // Both ratios are height over width. The 1080x1920 design gives 1.78. A 1080x2340 screen

@@ -8,12 +8,12 @@ public class ToggleMusic : MonoBehaviour
     private void OnEnable()
     {
         // Only a volume of exactly 1 shows as on. Any other value shows the toggle off.
-        MyToggle.isOn = MusicBase.Instance.MusicVolume == 1f ? true : false;
+        MyToggle.isOn = MusicBase.Instance.MusicVolume == 1f;
     }
 
     public void SwitchMusic(bool newValue)
     {
         // The toggle maps to full volume or silence.
-        MusicBase.Instance.SetVolume(newValue == true ? 1f : 0);
+        MusicBase.Instance.SetVolume(newValue ? 1f : 0);
     }
 }

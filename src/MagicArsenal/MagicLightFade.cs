@@ -16,7 +16,7 @@ namespace MagicArsenal
         {
 
             // The Light is checked every frame, so fading stops if the component is removed.
-            if (gameObject.GetComponent<Light>() == true)
+            if (gameObject.GetComponent<Light>())
             {
                 li = gameObject.GetComponent<Light>();
                 initIntensity = li.intensity;
@@ -27,12 +27,12 @@ namespace MagicArsenal
 
         void Update()
         {
-            if (gameObject.GetComponent<Light>() == true)
+            if (gameObject.GetComponent<Light>())
             {
                 // The fade is linear and removes the starting intensity once per life seconds.
                 // With life 0.2 the light reaches zero after 0.2 s. life must be above zero.
                 li.intensity -= initIntensity * (Time.deltaTime / life);
-                if (killAfterLife == true && li.intensity <= 0)
+                if (killAfterLife && li.intensity <= 0)
                     Destroy(gameObject);
             }
         }

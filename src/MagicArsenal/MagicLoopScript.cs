@@ -25,7 +25,7 @@ namespace MagicArsenal
         IEnumerator EffectLoop()
         {
             //Effect instance and its timing
-            GameObject effectPlayer = (GameObject)Instantiate(chosenEffect, transform.position, transform.rotation);
+            GameObject effectPlayer = Instantiate(chosenEffect, transform.position, transform.rotation);
             yield return new WaitForSeconds(loopTimeLimit);
 
             //Poof! Effect should be deleted then!

@@ -15,7 +15,7 @@ namespace Selmezo.App
     public class MyAds : MonoBehaviour
     {
         //! STATIC STRINGS (Tag = ClassName)
-        static readonly string Tag = $"{{{typeof(MyAds).ToString()}}}";
+        static readonly string Tag = $"{{{typeof(MyAds)}}}";
 
         public static MyAds Instance;
 
@@ -682,8 +682,7 @@ namespace Selmezo.App
                             break;
 
                         case 3:
-                            XElement doc = null;
-                            doc = XDocument.Parse(locationResponse).Element("result");
+                            XElement doc = XDocument.Parse(locationResponse).Element("result");
                             _paramLocation = doc.Element("country_code").Value;
                             break;
                     }
