@@ -213,8 +213,8 @@ namespace Selmezo.App
             CountLaunch();
 
             Application.runInBackground = false;
-            // -1 is SleepTimeout.NeverSleep, so the screen does not dim during play.
-            Screen.sleepTimeout = -1;
+            // The screen does not dim during play.
+            Screen.sleepTimeout = SleepTimeout.NeverSleep;
             QualitySettings.vSyncCount = 0;
             Application.targetFrameRate = 999; //When vSync count == 0, it will use as maximum framerate
             // Logging is switched off outside debug builds, so every Debug.Log in this class is
