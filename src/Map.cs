@@ -105,7 +105,7 @@ public class FileUtils {
             int[] tempArray = new int[tempIndexColors.Length - 1];
 
             int tempK = 0;
-            for (int i = 0; i < 5; i++) {
+            for (int i = 0; i < tempArray.Length; i++) {
                 if (tempK == rnd) tempK++;
                 tempArray[i] = tempIndexColors[tempK];
                 tempK++;
@@ -168,7 +168,7 @@ public class FileUtils {
             tempMap.LimitTime = 61 + l * 2;
             tempMap.ColorsOfFruits = tempColorsOfFruits[l];
             
-            if (l < 21) {
+            if (l < tempScores.Count) {
                 tempMap.TargetScore = tempScores[l];
                 tempMap.Freeze = tempFreeze[l];
             }

@@ -94,7 +94,7 @@ public class SwipeManiaScript : MonoBehaviour
         
         int backgroundsCount = BackGroundSprite.Length;
         int bgChangeEndValue = 5;
-        int backgroundIndex = (int)(((float)_currentLevel.LevelNumber/bgChangeEndValue)%backgroundsCount);
+        int backgroundIndex = _currentLevel.LevelNumber/bgChangeEndValue%backgroundsCount;
         GameBackGround.sprite = BackGroundSprite[backgroundIndex];
         _isHold = false;
         DestroyAllItems();
@@ -650,7 +650,7 @@ public class SwipeManiaScript : MonoBehaviour
             {
                 if (fullRenew||Fruit.FruitMap[x,y]==null)
                 {
-                    var color = Random.Range(0, 5);
+                    var color = Random.Range(0, _currentLevel.ColorsOfFruits.Length);
                     var posInWorld = new Vector3(_localposx[x], 2 + y*0.8f*(1f+y/50f),-2);
                     CreateFruit(color, boosterItemTypes.None ,x,y,posInWorld);
                 }
