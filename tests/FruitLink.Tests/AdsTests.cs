@@ -12,7 +12,7 @@ using Xunit;
 
 namespace FruitLink.Tests
 {
-    /// <summary>SCOPE 7: ads and privacy consent, with the location stand-in on the http_proxy port.</summary>
+    /// <summary>Ads and privacy consent, with the location stand-in on the http_proxy port.</summary>
     public class AdsTests
     {
         static int Port;

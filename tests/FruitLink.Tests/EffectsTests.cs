@@ -8,7 +8,7 @@ using Xunit;
 
 namespace FruitLink.Tests
 {
-    /// <summary>SCOPE 12-14: the effects in the game, the effects demo through its start, and the public calls.</summary>
+    /// <summary>The effects in the game, the effects demo through its start, and the public calls.</summary>
     public class EffectsTests
     {
         static Launch Demo()

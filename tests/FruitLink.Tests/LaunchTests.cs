@@ -6,7 +6,7 @@ using Xunit;
 
 namespace FruitLink.Tests
 {
-    /// <summary>SCOPE 1 and 2: the launch, the level file and the level map, through the start.</summary>
+    /// <summary>The launch, the level file and the level map, through the start.</summary>
     public class LaunchTests
     {
         static int LaunchCount(Launch launch)

@@ -6,7 +6,7 @@ using Xunit;
 
 namespace FruitLink.Tests
 {
-    /// <summary>SCOPE 3 to 6 through the start; chains are found on the printed board.</summary>
+    /// <summary>Playing a level through the start: starting it, linking fruits, its end and its buttons; chains are found on the printed board.</summary>
     public class PlayTests
     {
         const string LevelOne = "Level 1  goal 1500  score 0  linked 0  time [####################]  stars ...  background 1\nTutorial";

@@ -4,7 +4,7 @@ using Xunit;
 
 namespace FruitLink.Tests
 {
-    /// <summary>SCOPE 9 to 11: settings and languages, links and cross promotion, screen fit, through the start.</summary>
+    /// <summary>Settings and languages, links and cross promotion, screen fit, through the start.</summary>
     public class SettingsTests
     {
         [Fact]

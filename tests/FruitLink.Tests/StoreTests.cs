@@ -5,7 +5,7 @@ using Xunit;
 
 namespace FruitLink.Tests
 {
-    /// <summary>SCOPE 8: the no-ads purchase through MyInAppStoreClass and the store stand-in.</summary>
+    /// <summary>The no-ads purchase through MyInAppStoreClass and the store stand-in.</summary>
     public class StoreTests
     {
         /// <summary>Waits out the ads' start-up, then starts and leaves level 1 the given number of times.</summary>
