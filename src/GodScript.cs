@@ -259,7 +259,7 @@ public class GodScript : MonoBehaviour
         // Kept in a field because the interstitial callback takes no arguments.
         _levelToPlayAfterADs = levelToPlay;
 
-        if (NeedToShowAds() && (Selmezo.App.MyAds.Instance != null) && (showInterstitial))
+        if (IsAdStartCountReached() && (Selmezo.App.MyAds.Instance != null) && (showInterstitial))
         {
             Selmezo.App.MyAds.Instance.ShowInterstitial(PlayLevelAfterAds);
         }
@@ -282,7 +282,7 @@ public class GodScript : MonoBehaviour
         PlayerPrefs.Save();
         SwipeManiaGame.StartLevel(_levelToPlayAfterADs);
 
-        if ((NeedToShowAds()) && (Selmezo.App.MyAds.Instance != null))
+        if ((IsAdStartCountReached()) && (Selmezo.App.MyAds.Instance != null))
         {
             Selmezo.App.MyAds.Instance.ShowBanner();
         }
@@ -293,7 +293,7 @@ public class GodScript : MonoBehaviour
         // Map music is switched before the interstitial, so it plays during and after the ad.
         MusicBase.Instance.PlayMusic(MusicType.Map);
 
-        if (NeedToShowAds() && (Selmezo.App.MyAds.Instance != null))
+        if (IsAdStartCountReached() && (Selmezo.App.MyAds.Instance != null))
         {
             Selmezo.App.MyAds.Instance.ShowInterstitial(StopLevelAfterADs);
         }
@@ -416,7 +416,7 @@ public class GodScript : MonoBehaviour
         _levelGetter.SaveAllLevels(_maps);
     }
 
-    private bool NeedToShowAds()
+    private bool IsAdStartCountReached()
     {
         if (StartCountValue >= 3)
         {
@@ -430,7 +430,7 @@ public class GodScript : MonoBehaviour
     {
         // Shown only when the ad object exists, it reports that ads are needed, and the start
         // threshold has been reached.
-        if ((Selmezo.App.MyAds.Instance != null) && (Selmezo.App.MyAds.Instance.NeedToShowAds) && NeedToShowAds())
+        if ((Selmezo.App.MyAds.Instance != null) && (Selmezo.App.MyAds.Instance.NeedToShowAds) && IsAdStartCountReached())
         {
             ButtonNoAds.SetActive(true);
         }
